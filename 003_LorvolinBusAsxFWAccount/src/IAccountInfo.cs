@@ -1,4 +1,3 @@
-using Lorvolin.Bus.Asx.FW.Base;
 using System;
 
 namespace Lorvolin.Bus.Asx.FW.Account
