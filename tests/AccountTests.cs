@@ -2,6 +2,8 @@ using System;
 using System.Windows.Forms;
 using Lorvolin.Bus.Asx.FW.Account;
 using Lorvolin.Bus.Asx.FW.Commands;
+using Lorvolin.Bus.Asx.Gui.GuiLib;
+using Lorvolin.Bus.Asx.Logic.AsDB;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -139,6 +141,18 @@ namespace Tests
                 _controller.UnloadUserInfo();
                 Assert.False(allowed.Visible);
             }
+        }
+
+        [Fact]
+        public void OperationLogWriterWritesTheUserOfTheOperation()
+        {
+            new RecoveryInfo();
+            _controller.LoadUserInfo(new TestAccountDataProvider(false, "LIVE"));
+            OperationLogWriter.Write("Live view opened", 1, 101, "SCREEN1");
+            Assert.Equal("Live view opened|1|101|7||SCREEN1", Database.Scalar("SELECT Contents || '|' || EquipmentId || '|' || CameraId || '|' || UserSeq || '|' || IFNULL(UserId, '') || '|' || ScreenId FROM T_OPERATION_LOG ORDER BY OperationLogId DESC LIMIT 1"));
+
+            OperationLogWriter.Write("Setting changed", 0, 0, "SCREEN2", "operator");
+            Assert.Equal("Setting changed|0|0||operator|SCREEN2", Database.Scalar("SELECT Contents || '|' || EquipmentId || '|' || CameraId || '|' || IFNULL(UserSeq, '') || '|' || UserId || '|' || ScreenId FROM T_OPERATION_LOG ORDER BY OperationLogId DESC LIMIT 1"));
         }
     }
 }
