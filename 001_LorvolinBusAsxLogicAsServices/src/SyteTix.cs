@@ -594,27 +594,14 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
         {
             _name = name;
 
-            // レジストリアクセサへ、誰でもアクセスできるように権限を付与
-            // http://msdn.microsoft.com/ja-jp/library/cc272858.aspx
-            SecurityIdentifier builtinAdministratorsSid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
-            SecurityIdentifier BuiltinPowerUsersSid = new SecurityIdentifier(WellKnownSidType.BuiltinPowerUsersSid, null);
-            SecurityIdentifier BuiltinUsersSid = new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null);
-            DiscretionaryAcl dacl = new DiscretionaryAcl(false, false, 1);
-            dacl.AddAccess(AccessControlType.Allow, builtinAdministratorsSid, -1, InheritanceFlags.None, PropagationFlags.None);
-            dacl.AddAccess(AccessControlType.Allow, BuiltinPowerUsersSid, -1, InheritanceFlags.None, PropagationFlags.None);
-            dacl.AddAccess(AccessControlType.Allow, BuiltinUsersSid, -1, InheritanceFlags.None, PropagationFlags.None);
-            CommonSecurityDescriptor security = new CommonSecurityDescriptor(false, false,
-                ControlFlags.GroupDefaulted | ControlFlags.OwnerDefaulted | ControlFlags.DiscretionaryAclPresent,
-                null, null, null, dacl);
             System.Collections.Hashtable serverSinkProperties = new Hashtable();
             serverSinkProperties["portName"] = "licenceReg";
             serverSinkProperties["authorizedGroup"] = "Everyone";
             BinaryServerFormatterSinkProvider serverSink = new BinaryServerFormatterSinkProvider();
             serverSink.TypeFilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
-            IpcServerChannel IpcCh = new IpcServerChannel(serverSinkProperties, serverSink, security);
-            ChannelServices.RegisterChannel(IpcCh, true);
-            RemotingConfiguration.RegisterWellKnownServiceType(typeof(Lorvolin.Bus.Asx.Logic.LicenceRemoteObject.LicenceRemoteObject), "message",
-                WellKnownObjectMode.SingleCall);
+            // Mono の IPC チャネルは生成時に待受を始め、同じ URI に RegisterWellKnownServiceType と Marshal を併用できないため、ハンドラ付きのオブジェクトを Marshal だけで公開する
+            IpcServerChannel IpcCh = new IpcServerChannel(serverSinkProperties, serverSink);
+            ChannelServices.RegisterChannel(IpcCh, false);
 
             Lorvolin.Bus.Asx.Logic.LicenceRemoteObject.LicenceRemoteObject so = new Lorvolin.Bus.Asx.Logic.LicenceRemoteObject.LicenceRemoteObject();
             so.licenceReg += new Lorvolin.Bus.Asx.Logic.LicenceRemoteObject.LicenceRemoteObject.CallHandler(this.msg_licenceReg); //登録したデリゲートに処理を割り付ける
@@ -624,7 +611,6 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
             so.isUseASR500 += new Lorvolin.Bus.Asx.Logic.LicenceRemoteObject.LicenceRemoteObject.IsUseASR500Handler(this.msg_isUseASR500);//登録したデリゲートに処理を割り付ける
 
             RemotingServices.Marshal(so, "message");  //ここでオブジェクトを公開する
-            IpcCh.StartListening(null);
 
         }
 

@@ -1,0 +1,11 @@
+namespace PersonRegist
+{
+    using System.Windows;
+
+    /// <summary>
+    /// ダイアログ
+    /// </summary>
+    public class UCDialog : Window
+    {
+    }
+}
