@@ -86,9 +86,13 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
             }
             catch (Exception ex)
             {
-                if (listener != _listener)
+                lock (_sync)
                 {
-                    return;
+                    // Stop 中に閉じた待ち受けの終了は誤りではない
+                    if (listener != _listener)
+                    {
+                        return;
+                    }
                 }
                 APLog.Print("SocketServerComponent", APLog.LogLevel.Error, ex.ToString());
             }
