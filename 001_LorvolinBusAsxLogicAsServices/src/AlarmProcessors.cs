@@ -52,6 +52,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
         public void Process(ReceivedDataInfo rdi, bool isAllSame)
         {
             string message = AlarmProcessorCommon.GetMessage(rdi);
+            MainAPRemoteObject mainAP = rdi.Popup ? AlarmProcessorCommon.GetMainAP() : null;
             foreach (int cameraId in rdi.CameraIdList)
             {
                 if (rdi.IsFourStreamMatch)
@@ -65,7 +66,6 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                         }
                     }
                 }
-                MainAPRemoteObject mainAP = rdi.Popup ? AlarmProcessorCommon.GetMainAP() : null;
                 if (mainAP != null)
                 {
                     mainAP.NotifyAlarm(rdi.Gmt, rdi.TimeZone, rdi.Summertime, rdi.EquipmentId, cameraId, message,
@@ -88,6 +88,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
         public void Process(ReceivedDataInfo rdi, bool isAllSame)
         {
             string message = AlarmProcessorCommon.GetMessage(rdi);
+            MainAPRemoteObject mainAP = AlarmProcessorCommon.GetMainAP();
             foreach (int cameraId in rdi.CameraIdList)
             {
                 using (LogInfo logInfo = new LogInfo())
@@ -98,7 +99,6 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                             (byte)rdi.AlarmData.MsgId, rdi.AlarmData.Category);
                     }
                 }
-                MainAPRemoteObject mainAP = AlarmProcessorCommon.GetMainAP();
                 if (mainAP != null)
                 {
                     mainAP.NotifyHardwareError(rdi.Gmt, rdi.TimeZone, rdi.Summertime, rdi.EquipmentId, cameraId, message,
