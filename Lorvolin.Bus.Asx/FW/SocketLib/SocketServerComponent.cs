@@ -80,24 +80,18 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
         {
             Socket listener = (Socket)ar.AsyncState;
             Socket socket = null;
+            Exception error = null;
             try
             {
                 socket = listener.EndAccept(ar);
             }
             catch (Exception ex)
             {
-                lock (_sync)
-                {
-                    // Stop 中に閉じた待ち受けの終了は誤りではない
-                    if (listener != _listener)
-                    {
-                        return;
-                    }
-                }
-                APLog.Print("SocketServerComponent", APLog.LogLevel.Error, ex.ToString());
+                error = ex;
             }
             lock (_sync)
             {
+                // Stop 中に閉じた待ち受けの終了は誤りではない
                 if (listener != _listener)
                 {
                     if (socket != null)
@@ -108,8 +102,9 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
                 }
                 listener.BeginAccept(OnAccept, listener);
             }
-            if (socket == null)
+            if (error != null)
             {
+                APLog.Print("SocketServerComponent", APLog.LogLevel.Error, error.ToString());
                 return;
             }
             if (Interlocked.Increment(ref _clientCount) > MaxClient)
