@@ -19,7 +19,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsDB
                 equipmentList = Read<EquipmentModel>("SELECT * FROM T_EQUIPMENT ORDER BY EquipmentId");
                 foreach (EquipmentModel em in equipmentList)
                 {
-                    em.CameraList = Read<CameraModel>("SELECT * FROM T_CAMERA WHERE EquipmentId = @p0 ORDER BY ChannelId", em.EquipmentId);
+                    em.CameraList = Read<CameraModel>(Camera.SelectCameraList, em.EquipmentId);
                 }
                 return 0;
             }
