@@ -87,20 +87,28 @@ namespace PersonRegist
         {
             try
             {
-                JsonUtil json = new JsonUtil();
-                InterfaceHeader header = new InterfaceHeader();
-                string ret = json.PostJson(GetInterfaceUrl(XmlConfig.GetXmlConfigInfo(XmlConfig.IFURL_PARAMINFO), ipAddr, port), "{}", header);
-                if (header.XStatus[0] == FaceMatchingConst.RES_NG)
-                {
-                    return 0;
-                }
-                return Convert.ToInt32(json.JsonToDynamicData(ret).version);
+                dynamic data = GetParamInfo(ipAddr, port, new InterfaceHeader());
+                return data == null ? 0 : Convert.ToInt32(data.version);
             }
             catch (Exception ex)
             {
                 Log("CommonUtil", Level.Error, ex.Message);
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// サーバーのパラメータをパラメータ取得IFで問い合わせる
+        /// </summary>
+        /// <param name="ipAddr">サーバーのIPアドレス</param>
+        /// <param name="port">サーバーのポート番号</param>
+        /// <param name="header">応答ヘッダの格納先</param>
+        /// <returns>パラメータ(異常応答のときはnull)</returns>
+        public static dynamic GetParamInfo(string ipAddr, string port, InterfaceHeader header)
+        {
+            JsonUtil json = new JsonUtil();
+            string ret = json.PostJson(GetInterfaceUrl(XmlConfig.GetXmlConfigInfo(XmlConfig.IFURL_PARAMINFO), ipAddr, port), "{}", header);
+            return header.XStatus[0] == FaceMatchingConst.RES_NG ? null : json.JsonToDynamicData(ret);
         }
 
         /// <summary>

@@ -96,16 +96,22 @@ namespace FaceMatchingMain
 
         private static string ToBase64Jpeg(BitmapImage image)
         {
-            if (image == null)
-            {
-                return null;
-            }
+            return image == null ? null : Convert.ToBase64String(ToJpeg(image));
+        }
+
+        /// <summary>
+        /// 画像をJPEGにする
+        /// </summary>
+        /// <param name="image">画像</param>
+        /// <returns>JPEGのバイト列</returns>
+        public static byte[] ToJpeg(BitmapImage image)
+        {
             JpegBitmapEncoder encoder = new JpegBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(image));
             using (MemoryStream ms = new MemoryStream())
             {
                 encoder.Save(ms);
-                return Convert.ToBase64String(ms.ToArray());
+                return ms.ToArray();
             }
         }
 

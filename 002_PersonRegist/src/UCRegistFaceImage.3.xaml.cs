@@ -150,13 +150,11 @@ namespace PersonRegist
         private SERVER_STATUS CheckConnectionServer(InterfaceHeader header)
         {
             XmlConfig.ServerInfo server = XmlConfig.GetBrokerNode();
-            JsonUtil json = new JsonUtil();
-            string ret = json.PostJson(CommonUtil.GetInterfaceUrl(XmlConfig.GetXmlConfigInfo(XmlConfig.IFURL_PARAMINFO), server.IpAddr, server.Port), "{}", header);
-            if (header.XStatus[0] == FaceMatchingConst.RES_NG)
+            dynamic data = CommonUtil.GetParamInfo(server.IpAddr, server.Port, header);
+            if (data == null)
             {
                 return SERVER_STATUS.SERVER_NG;
             }
-            dynamic data = json.JsonToDynamicData(ret);
             // 新しい人物は登録人数、表示する人物は表示人数の上限を確かめる
             if (screenClass != REGIST_CLASS.FILE_ADD && screenClass != REGIST_CLASS.DISP_ADD && data.regist_num >= data.regist_max)
             {
@@ -177,12 +175,7 @@ namespace PersonRegist
         private string SaveAsTempJpeg(BitmapImage image)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
-            JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(image));
-            using (FileStream stream = new FileStream(path, FileMode.Create))
-            {
-                encoder.Save(stream);
-            }
+            File.WriteAllBytes(path, JsonUtil.ToJpeg(image));
             return path;
         }
 
