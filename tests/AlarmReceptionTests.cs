@@ -201,29 +201,14 @@ namespace Tests
                 _service.Reread();
                 AssertRow("T_SYSTEM_ERROR_LOG WHERE SystemErrorLogId > @p0 AND MessageKey = 'SYS_LOG_ALARMSTARTFAILED'", last);
                 other.Stop();
-                Assert.True(ServiceFixture.WaitFor(() => CanConnect(port)));
+                Assert.True(ServiceFixture.WaitFor(() => ServiceFixture.IsListening(port)));
             }
             finally
             {
                 other.Stop();
                 Database.Execute("UPDATE T_SYSTEM_SETTING SET OriginalPortNo = @p0", ServiceFixture.AlarmPort);
                 _service.Reread();
-                Assert.True(ServiceFixture.WaitFor(ServiceFixture.IsListening));
-            }
-        }
-
-        private static bool CanConnect(int port)
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", port))
-                {
-                    return true;
-                }
-            }
-            catch (SocketException)
-            {
-                return false;
+                Assert.True(ServiceFixture.WaitFor(() => ServiceFixture.IsListening(ServiceFixture.AlarmPort)));
             }
         }
     }

@@ -40,7 +40,7 @@ namespace Tests
             _main = new Thread(() => Program.Main(new string[0]));
             _main.Start();
             _input.WaitForRead();
-            Assert.True(WaitFor(IsListening), "the service does not listen on " + AlarmPort);
+            Assert.True(WaitFor(() => IsListening(AlarmPort)), "the service does not listen on " + AlarmPort);
         }
 
         /// <summary>A line of input: the service rereads the database. Returns once it is done.</summary>
@@ -75,11 +75,12 @@ namespace Tests
             }
         }
 
-        public static bool IsListening()
+        /// <summary>True when a TCP connection to <paramref name="port"/> on this machine is accepted.</summary>
+        public static bool IsListening(int port)
         {
             try
             {
-                using (new TcpClient("127.0.0.1", AlarmPort))
+                using (new TcpClient("127.0.0.1", port))
                 {
                     return true;
                 }
