@@ -122,6 +122,19 @@ namespace Tests
         }
 
         [Fact]
+        public void CollectionOfAnEmptySelectionIsEmptyAndOwnsAReplacingItem()
+        {
+            Assert.Empty(new AccountInfoCollection<EnableCommandInfo>(new AccountDataSet().T_MENABLE_COMMAND_INFO.Select("OPERATE_LEVEL = 2")));
+
+            _controller.LoadUserInfo(new TestAccountDataProvider(false, "LIVE", "PLAYBACK"));
+            EnableCommandInfoCollection commands = _controller.LogOnUserInfo.OperateLevelInfo.EnableCommands;
+            AccountInfoCollectionItem playback = commands[1];
+            commands.RemoveAt(1);
+            commands[0] = playback;
+            Assert.Same(commands, playback.ParentCollection);
+        }
+
+        [Fact]
         public void UIPermissionControllerShowsManagedControlsOnlyWhilePermitted()
         {
             using (UIPermissionController permission = new UIPermissionController())

@@ -126,8 +126,8 @@ namespace Lorvolin.Bus.Asx.FW.Account
 			foreach (string columnName in this.ColumnNames)
 			{
 				// Uses the same wildcard rule as the collection item: a null on the other side
-				// matches anything, and a null on this item throws.
-				if (! this.Columns[columnName].Equals(other.Columns[columnName]) && other.Columns[columnName] != null)
+				// matches anything, and a null on this item matches only that.
+				if (! object.Equals(this.Columns[columnName], other.Columns[columnName]) && other.Columns[columnName] != null)
 				{
 					return COMPARE_OBJECT_UNMATCH;
 				}

@@ -70,9 +70,14 @@ namespace Lorvolin.Bus.Asx.FW.Account
 			// アイテムのコンストラクタ情報取得
 			getItemConstructorInfo();
 
-			// The schema comes from the first row's table, so an empty array throws
-			// IndexOutOfRangeException here, and all rows are assumed to share that table.
-			LoadSchema(sourceRows[0].Table);
+			// The schema comes from the first row's table, and all rows are assumed to share that
+			// table. An empty array has no table, so it gives an empty collection with no columns,
+			// as the parameterless constructor does.
+			_columnNames = new string[0];
+			if (sourceRows.Length > 0)
+			{
+				LoadSchema(sourceRows[0].Table);
+			}
 			foreach (DataRow sourceRow in sourceRows)
 			{
 				LoadItem(sourceRow);
@@ -94,9 +99,10 @@ namespace Lorvolin.Bus.Asx.FW.Account
 				this.Items[index].ParentCollection = null;
 			}
 
-			// The replacement goes through base.SetItem directly, not InsertItem, so the new
-			// item's ParentCollection is not set here.
 			base.SetItem (index, item);
+
+			// 呼び出し元のコレクションオブジェクトを格納
+			item.ParentCollection = this;
 		}
 
 		/// <summary>

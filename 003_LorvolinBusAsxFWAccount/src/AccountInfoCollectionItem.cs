@@ -168,10 +168,10 @@ namespace Lorvolin.Bus.Asx.FW.Account
 			foreach (string columnName in this.ColumnNames)
 			{
 				// A null value on the other side is a wildcard, so a search item with only some
-				// fields set matches on those fields alone. A null value on this item throws
-				// NullReferenceException. Boxed values compare by type as well as value, so a
-				// boxed int and a boxed long never match.
-				if (!this.Columns[columnName].Equals(other.Columns[columnName]) && other.Columns[columnName] != null)
+				// fields set matches on those fields alone. A null value on this item matches only
+				// that wildcard. Boxed values compare by type as well as value, so a boxed int and a
+				// boxed long never match.
+				if (!object.Equals(this.Columns[columnName], other.Columns[columnName]) && other.Columns[columnName] != null)
 				{
 					return COMPARE_OBJECT_UNMATCH;
 				}

@@ -220,6 +220,7 @@ namespace Lorvolin.Bus.Asx.FW.Account
 							_lastErrorCode = StatusNotImplemented;
 							return false;
 						case CommandStatus.Ok:
+							_lastErrorCode = StatusOk;
 							return true;
 						// Unknown statuses return false without changing _lastErrorCode.
 						default:
