@@ -806,6 +806,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
             Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo info = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo();
             Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel em = null;
             info.GetEquipmentInfo(equipmentID, ref em);
+            info.Dispose();
 
             // タイムゾーンが接続機器に設定されてるタイムゾーンがあれば取得する
             if (em != null)
@@ -1118,21 +1119,25 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                 startTime = elapsedTime;
             }
 
-            Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo info = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo();
-            Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel em = null;
-            info.GetEquipmentInfo(_equipmentInfoTable[macAddr].EquipmentId, ref em);
-
-            if (em.EquipmentType == 1 || em.EquipmentType == 2)
+            try
             {
-                equipmentType = 1;
-            }
+                Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo info = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo();
+                Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel em = null;
+                // 再初期化中の機器テーブルは読まない
+                lock (_syncRoot)
+                {
+                    info.GetEquipmentInfo(_equipmentInfoTable[macAddr].EquipmentId, ref em);
+                }
 
-            info.Dispose();
+                if (em.EquipmentType == 1 || em.EquipmentType == 2)
+                {
+                    equipmentType = 1;
+                }
+
+                info.Dispose();
 
             #endregion
 
-            try
-            {
                 APLog.Print("TRACE", APLog.LogLevel.Trace, "EvApiControl_AlarmEvent" + occurrenceTime.ToString() + " " + occurrenceTimeZone.ToString() + " " + occurrenceSummertimeFlag.ToString() + " " + equipmentId.ToString() + " " + cameraId.ToString());
 
                 //ログ情報を追加
@@ -1698,7 +1703,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                 }
                 catch (Exception ex)
                 {
-                    writeEventLog(ex.ToString(), EventLogEntryType.Information);
+                    writeEventLog(ex.ToString(), EventLogEntryType.Error);
                 }
             }
         }
@@ -2151,7 +2156,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
             }
             else
             {
-                writeEventLog("ReadEquipmentInfoFromDB_Err: " + result.ToString(), EventLogEntryType.Information);
+                writeEventLog("ReadEquipmentInfoFromDB_Err: " + result.ToString(), EventLogEntryType.Error);
             }
 
             equipment.Dispose();
@@ -2336,7 +2341,10 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                         }
 
                         Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel equipmentInfo = null;
-                        new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo().GetEquipmentInfo(_cameraInfoTable[ipAddress][cameraNo].EquipmentId, ref equipmentInfo);
+                        using (Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo equipment = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo())
+                        {
+                            equipment.GetEquipmentInfo(_cameraInfoTable[ipAddress][cameraNo].EquipmentId, ref equipmentInfo);
+                        }
                         if (equipmentInfo.EquipmentType == 0)
                         {
                             macAddress = equipmentInfo.MacAddress;
@@ -2363,7 +2371,10 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
             {
                 // 顔認証対応以外
                 Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel eqInfo = null;
-                new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo().GetEquipmentInfo(_equipmentInfoTable[macAddress].EquipmentId, ref eqInfo);
+                using (Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo equipment = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo())
+                {
+                    equipment.GetEquipmentInfo(_equipmentInfoTable[macAddress].EquipmentId, ref eqInfo);
+                }
                 if (eqInfo.EquipmentType == 1 || eqInfo.EquipmentType == 2)
                 {
                     rdi.Picout = true;
@@ -2471,7 +2482,10 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                     // マルチカメラタイプ対応
                     if (isLorvolinIflsoLivegate == true && rdi.AlarmData.BaseMsg.CameraNo != 0)
                     {
-                        id = eqInfo2.GetCameraId(rdi.AlarmData.BaseMsg.CameraNo);
+                        if (eqInfo2.ContainsCameraChannel(rdi.AlarmData.BaseMsg.CameraNo))
+                        {
+                            id = eqInfo2.GetCameraId(rdi.AlarmData.BaseMsg.CameraNo);
+                        }
                     }
                     else
                     {
@@ -2538,7 +2552,10 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
 
             bool isMatch = false;
             Lorvolin.Bus.Asx.Logic.DataModel.OperationDataModel.EquipmentModel eqModel = null;
-            new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo().GetEquipmentInfo(equipmentID, ref eqModel);
+            using (Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo equipment = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo())
+            {
+                equipment.GetEquipmentInfo(equipmentID, ref eqModel);
+            }
 
             switch (eqModel.FourStreamMode)
             {
@@ -2648,7 +2665,10 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                         rdi.EquipmentId = Ids[0];
 
                         // 顔検知サーバーのIPアドレスを取得して画像のURLを作成する
-                        new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo().GetFMServerIP(rdi.EquipmentId, id, ref szFserverIp);
+                        using (Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo equipment = new Lorvolin.Bus.Asx.Logic.AsDB.EquipmentInfo())
+                        {
+                            equipment.GetFMServerIP(rdi.EquipmentId, id, ref szFserverIp);
+                        }
                         data.DctPath = @"http://" + szFserverIp + dctPath;
                         data.RegPath = @"http://" + szFserverIp + regPath;
 
@@ -2838,7 +2858,12 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                     try
                     {
 
-                        ReceivedDataInfo rdi = MakeReceivedDataInfo(receivedData.ToArray());
+                        ReceivedDataInfo rdi;
+                        // 再初期化中の機器テーブルは読まない
+                        lock (_syncRoot)
+                        {
+                            rdi = MakeReceivedDataInfo(receivedData.ToArray());
+                        }
                         APLog.Print("** 受信 ** ", APLog.LogLevel.Trace, "\r\n" + rdi.ToString());
                         bool done = false;
                         for (int i = 0; i < _alarmProcessors.Length; i++)
