@@ -159,9 +159,9 @@ namespace PersonRegist
                         regReq.display_status = "1";
                     }
                     // The slider string is parsed with en-US rules so a "." decimal point works
-                    // whatever the machine culture is. The result is scaled by 1000 and truncated,
+                    // whatever the machine culture is. The result is scaled by 1000 and rounded,
                     // so "0.755" becomes "755".
-                    regReq.sensitivity = ((int)(Double.Parse(uc_Sliderbar.SliderSimilarity, CultureInfo.GetCultureInfo("en-US")) * 1000)).ToString();
+                    regReq.sensitivity = ((int)Math.Round(Double.Parse(uc_Sliderbar.SliderSimilarity, CultureInfo.GetCultureInfo("en-US")) * 1000)).ToString();
                     if (screenClass == REGIST_CLASS.FILE_ADD ||
                         screenClass == REGIST_CLASS.DISP_ADD)
                     {
@@ -270,64 +270,69 @@ namespace PersonRegist
                         errJson = "";
                         serverRet = "";
 
-                        foreach (XmlConfig.ServerInfo server in XmlConfig.GetAllServer())
+                        try
                         {
-                            int _version = CommonUtil.GetServerVersion(server.IpAddr, server.Port);
-                            // A version of 0 means the server is skipped. Skipped servers neither
-                            // count as errors nor supply a result.
-                            if (_version == 0)
-                            { continue; }
-
-                            // FMUnitVersion is set for each server while its JSON is posted. The
-                            // previous value is restored after the loop.
-                            CommonUtil.FMUnitVersion = _version;
-
-                            if (_version >= 500)
+                            foreach (XmlConfig.ServerInfo server in XmlConfig.GetAllServer())
                             {
-                                jsonStr = jsonStr3;
-                            }
-                            else if (_version >= 400)
-                            {
-                                jsonStr = jsonStr2;
-                            }
-                            else
-                            {
-                                jsonStr = jsonStr1;
-                            }
+                                int _version = CommonUtil.GetServerVersion(server.IpAddr, server.Port);
+                                // A version of 0 means the server is skipped. Skipped servers neither
+                                // count as errors nor supply a result.
+                                if (_version == 0)
+                                { continue; }
 
-                            string target_url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_IMG2, server.IpAddr, server.Port);
+                                // FMUnitVersion is set for each server while its JSON is posted. The
+                                // previous value is restored after the loop, also when it fails.
+                                CommonUtil.FMUnitVersion = _version;
 
-                            InterfaceHeader _header = new InterfaceHeader();
-                            serverRet = json.PostJson(target_url, jsonStr, _header);
-
-                            // Only the status and error code of the most recent failing server are
-                            // kept in header for the error dialog.
-                            if (FaceMatchingConst.RES_NG == _header.XStatus[0])
-                            {
-                                error = true;
-                                try
+                                if (_version >= 500)
                                 {
-                                    if (_header.XStatus != null)
-                                        header.XStatus = new String[] { _header.XStatus[0] };
-                                    if (_header.XErrorCode != null)
-                                        header.XErrorCode = new String[] { _header.XErrorCode[0] };
+                                    jsonStr = jsonStr3;
                                 }
-                                catch
-                                { }
-                            }
-                            else
-                            {
-                                // リスキャン用の結果情報は先頭を保持する                           
-                                if (a1Json == "")
+                                else if (_version >= 400)
                                 {
-                                    // Only the first successful response is kept. It supplies the
-                                    // registration ID and date read back below.
-                                    a1Json = serverRet;
+                                    jsonStr = jsonStr2;
+                                }
+                                else
+                                {
+                                    jsonStr = jsonStr1;
+                                }
+
+                                string target_url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_IMG2, server.IpAddr, server.Port);
+
+                                InterfaceHeader _header = new InterfaceHeader();
+                                serverRet = json.PostJson(target_url, jsonStr, _header);
+
+                                // Only the status and error code of the most recent failing server are
+                                // kept in header for the error dialog.
+                                if (FaceMatchingConst.RES_NG == _header.XStatus[0])
+                                {
+                                    error = true;
+                                    try
+                                    {
+                                        if (_header.XStatus != null)
+                                            header.XStatus = new String[] { _header.XStatus[0] };
+                                        if (_header.XErrorCode != null)
+                                            header.XErrorCode = new String[] { _header.XErrorCode[0] };
+                                    }
+                                    catch
+                                    { }
+                                }
+                                else
+                                {
+                                    // リスキャン用の結果情報は先頭を保持する                           
+                                    if (a1Json == "")
+                                    {
+                                        // Only the first successful response is kept. It supplies the
+                                        // registration ID and date read back below.
+                                        a1Json = serverRet;
+                                    }
                                 }
                             }
                         }
-
-                        CommonUtil.FMUnitVersion = pre_ver;
+                        finally
+                        {
+                            CommonUtil.FMUnitVersion = pre_ver;
+                        }
 
                     }
                     // If any server succeeded, the screen carries on even when others failed;

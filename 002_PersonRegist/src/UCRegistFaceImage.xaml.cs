@@ -62,9 +62,9 @@ namespace PersonRegist
         /// <param name="e"></param>
         private void textBox1_Drop(object sender, System.Windows.DragEventArgs e)
         {
-            // Only the first dropped file is used; any others are ignored. The extension check is
-            // an exact, case-sensitive match, so "photo.JPG" or ".jpeg" files are passed over
-            // without a message. Non-file data and other extensions also leave the box and picture
+            // Only the first dropped file is used; any others are ignored. The extension check
+            // ignores case, so "photo.JPG" is taken, but ".jpeg" files are passed over without a
+            // message. Non-file data and other extensions also leave the box and picture
             // unchanged. When a file is accepted, the path box is refreshed and s_flg is cleared
             // before the picture is loaded.
             try
@@ -76,8 +76,8 @@ namespace PersonRegist
                 if (sFileList != null)
                 {
                     //jpg、png、bmpのみ
-                    if (System.IO.Path.GetExtension(sFileList[0]) == ".jpg" || System.IO.Path.GetExtension(sFileList[0]) == ".png"
-                        || System.IO.Path.GetExtension(sFileList[0]) == ".bmp")
+                    if (System.IO.Path.GetExtension(sFileList[0]).ToLower() == ".jpg" || System.IO.Path.GetExtension(sFileList[0]).ToLower() == ".png"
+                        || System.IO.Path.GetExtension(sFileList[0]).ToLower() == ".bmp")
                     {
                         //写真側の初期化
                         dialogTB.Clear();
