@@ -899,7 +899,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
             occurrenceTime = System.DateTime.UtcNow;
             #region タイムゾーン情報取得
             tzi = getEquipmentTimeZoneInfo(equipmentId);
-            occurrenceTimeZone = tzi.BaseUtcOffset.Hours * AlarmKeepTimeMax + tzi.BaseUtcOffset.Minutes;
+            occurrenceTimeZone = tzi.BaseUtcOffset.Hours * 60 + tzi.BaseUtcOffset.Minutes;
             occurrenceSummertimeFlag = false;
             zoneCheckSpan = new TimeSpan(tzi.BaseUtcOffset.Hours, tzi.BaseUtcOffset.Minutes, 0);
             dtUtc = occurrenceTime + zoneCheckSpan;
@@ -1113,7 +1113,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
 
             //アラームが出てからの秒数
             long elapsedTime = System.DateTime.Now.Ticks;
-            if (elapsedTime - startTime > AlarmKeepTime * WAITTIME * WAITTIME * 10)
+            if (elapsedTime - startTime > AlarmKeepTime * TimeSpan.TicksPerSecond)
             {
                 isAllSame = true;
                 startTime = elapsedTime;
@@ -2345,7 +2345,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                         {
                             equipment.GetEquipmentInfo(_cameraInfoTable[ipAddress][cameraNo].EquipmentId, ref equipmentInfo);
                         }
-                        if (equipmentInfo.EquipmentType == 0)
+                        if (equipmentInfo.EquipmentType == (int)EquipmentType.Camera)
                         {
                             macAddress = equipmentInfo.MacAddress;
                             rdi.AddCameraId(_cameraInfoTable[ipAddress][cameraNo].CameraId);
@@ -2417,7 +2417,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
 
 
             // 顔検知アラームはここまで
-            if (rdi.AlarmData.Category == 253)
+            if (rdi.AlarmData.Category == (Byte)PanasOriginalAlarmCategory.FMAlarmCategory)
             {
                 return rdi;
             }
@@ -2875,7 +2875,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                                 bool isAllSame = false;//全ての種類のアラーム連続抑制フラグ
                                 //アラームが出てからの秒数
                                 long elapsedTime = System.DateTime.Now.Ticks;
-                                if (elapsedTime - startTime > AlarmKeepTime * WAITTIME * WAITTIME * 10)
+                                if (elapsedTime - startTime > AlarmKeepTime * TimeSpan.TicksPerSecond)
                                 {
                                     isAllSame = true;
                                     startTime = elapsedTime;
@@ -2887,8 +2887,7 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
                         }
                         if (!done)
                         {
-                            int n = 0;
-                            throw new InvalidReceivedDataException("cannot process", InvalidReceivedDataReason.BadFormat, rdi.EquipmentId, n);
+                            throw new InvalidReceivedDataException("cannot process", InvalidReceivedDataReason.BadFormat, rdi.EquipmentId, 0);
                         }
                     }
                     catch (InvalidReceivedDataException ex)
