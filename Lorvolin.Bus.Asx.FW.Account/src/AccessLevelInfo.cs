@@ -46,7 +46,7 @@ namespace Lorvolin.Bus.Asx.FW.Account
 		/// Nothing shown uses this default, and it is a short while the AccessLevel property is an
 		/// int.
 		/// </summary>
-		public const short DefaultAccessLevel = (short)1;
+		public const short DefaultAccessLevel = 1;
 
 
 		/// <summary>

@@ -133,7 +133,7 @@ namespace Lorvolin.Bus.Asx.FW.Account
 		/// <summary>
 		/// すべての値が<see langword="null" />でない場合は<see langword="true" />を返します。
 		/// </summary>
-		internal bool IsEmpty
+		internal bool HasAllValues
 		{
 			get
 			{
@@ -142,8 +142,8 @@ namespace Lorvolin.Bus.Asx.FW.Account
 				{
 					if (item == null)
 					{
-						// Despite the name, this returns false as soon as one value is null and
-						// true only when every value is non-null.
+						// One null value returns false, so this is true only when every value is
+						// non-null.
 						return false;
 					}
 				}

@@ -28,10 +28,10 @@ namespace Lorvolin.Bus.Asx.FW.Account
         /// <summary>
         /// Status codes are kept as constants; the value 2 is not used.
         /// </summary>
-        public const ulong StatusOk = (ulong)0L;
-        public const ulong StatusUserLogOff = (ulong)1L;
-		public const ulong StatusCommandNotPermitted = (ulong)3;
-		public const ulong StatusNotImplemented = (ulong)4;
+        public const ulong StatusOk = 0;
+        public const ulong StatusUserLogOff = 1;
+		public const ulong StatusCommandNotPermitted = 3;
+		public const ulong StatusNotImplemented = 4;
 
 		/// <summary>
 		/// 権限情報の読み込みが完了した場合に発生するイベントです。

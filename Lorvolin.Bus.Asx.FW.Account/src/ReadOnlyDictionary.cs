@@ -115,7 +115,7 @@ namespace Lorvolin.Bus.Asx.FW.Account
 				{
 					// The index getter throws ArgumentOutOfRangeException, while a string key that
 					// is not present throws ArgumentException from indexOfKey.
-					return (T)this._valueArray[index];
+					return this._valueArray[index];
 				}
 				else
 				{
