@@ -37,9 +37,9 @@ namespace PersonRegist {
 		/// <summary>接続先プロトコル</summary>
 		public static readonly string SRV_PROTCOL = "server-protocol";
 		/// <summary>IPアドレス</summary>
-		public static readonly string SRV_RepresentationHOST = "server-host";
+		public static readonly string SRV_HOST = "server-host";
 		/// <summary>接続先ポート</summary>
-		public static readonly string SRV_RepresentationPORT = "server-port";
+		public static readonly string SRV_PORT = "server-port";
 		/// <summary>認識サーバセッションID取得IF</summary>
 		public static readonly string IFURL_SESSIONID = "ifurl-sessionid";
 		/// <summary>認識サーバパラメータ取得IF</summary>
