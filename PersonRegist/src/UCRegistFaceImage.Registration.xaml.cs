@@ -97,15 +97,11 @@ namespace PersonRegist
                         newRtAlarmMatchingInfoId = regReq.matching_list_id + ":0";
                     }
 
-                    string subStr;
-                    subStr = string.IsNullOrEmpty(lastNameTB.Text) ? "" : lastNameTB.Text;
-                    regReq.lastName = subStr;
+                    regReq.lastName = string.IsNullOrEmpty(lastNameTB.Text) ? "" : lastNameTB.Text;
 
-                    subStr = string.IsNullOrEmpty(firstNameTB.Text) ? "" : firstNameTB.Text;
-                    regReq.firstName = subStr;
+                    regReq.firstName = string.IsNullOrEmpty(firstNameTB.Text) ? "" : firstNameTB.Text;
 
-                    subStr = string.IsNullOrEmpty(ageTB.Text) ? "" : ageTB.Text;
-                    regReq.age = subStr;
+                    regReq.age = string.IsNullOrEmpty(ageTB.Text) ? "" : ageTB.Text;
                     // Gender codes are "0" for the first button, "1" for the second and "-1" when
                     // neither is checked. They are mapped back to display text after the post.
                     if (genderRB1.IsChecked == true)
@@ -121,8 +117,7 @@ namespace PersonRegist
                         regReq.sex = "-1";
                     }
 
-                    subStr = string.IsNullOrEmpty(remarksTB.Text) ? "" : remarksTB.Text;
-                    regReq.remarks = subStr;
+                    regReq.remarks = string.IsNullOrEmpty(remarksTB.Text) ? "" : remarksTB.Text;
 
                     SortedList<int, string> categoryList = CommonUtil.CategoryList;
                     if (ComboCategory.SelectedItem == null)
@@ -131,21 +126,21 @@ namespace PersonRegist
                     }
                     else
                     {
-                        string carte = ComboCategory.SelectedItem.ToString();
-                        int register = 0;
+                        string selectedCategory = ComboCategory.SelectedItem.ToString();
+                        int categoryCode = 0;
                         // The category is found by matching the display text against the values in
-                        // CategoryList. If no value matches, register stays 0, the same as having
+                        // CategoryList. If no value matches, categoryCode stays 0, the same as having
                         // no selection.
                         foreach (KeyValuePair<int, string> pair in categoryList)
                         {
-                            if (pair.Value == carte)
+                            if (pair.Value == selectedCategory)
                             {
-                                register = pair.Key;
+                                categoryCode = pair.Key;
                                 break;
                             }
                         }
 
-                        regReq.category = register.ToString();
+                        regReq.category = categoryCode.ToString();
                     }
 
                     // The codes are inverted: a checked display box sends "0" and an unchecked one
@@ -250,7 +245,6 @@ namespace PersonRegist
                     JsonUtil json = new JsonUtil();
                     bool error = false;
                     string a1Json = "";
-                    string errJson = "";
                     string serverRet = "";
                     InterfaceHeader header = new InterfaceHeader();
                     SERVER_STATUS sstt = CheckConnectionServer(header);
@@ -267,7 +261,6 @@ namespace PersonRegist
 
                         error = false;
                         a1Json = "";
-                        errJson = "";
                         serverRet = "";
 
                         try
@@ -357,8 +350,7 @@ namespace PersonRegist
                             // is not read here.
                             personData = new PersonData(personData);
 
-                            var name = regReq.firstName + " " + regReq.lastName;
-                            personData.name = name;
+                            personData.name = regReq.firstName + " " + regReq.lastName;
                             personData.faceImage = (BitmapImage)this.registListImages[mainFaceIndex].Source;
                         }
                         else
