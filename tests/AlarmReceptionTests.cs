@@ -35,7 +35,7 @@ namespace Tests
             _service.Reread();
         }
 
-        /// <summary>An alarm message of DESIGN.md section 5; category &lt; 0: no extension.</summary>
+        /// <summary>An alarm message in the format the README gives; category &lt; 0: no extension.</summary>
         private static byte[] Message(int equipment, int kind, ulong channels, int category = -1, int msgId = 0, string text = "", int cameraNo = 1)
         {
             ulong now = (ulong)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
