@@ -401,11 +401,11 @@ namespace Lorvolin.Bus.Asx.Logic.AsServices
         #region タイムゾーン情報取得用構造体
         public struct timeZoneInfoItem
         {
-            public timeZoneInfoItem(int value1, string value2, string value3)
+            public timeZoneInfoItem(int registIdx, string timeZoneID, string timeZoneNameResID)
             {
-                this.registIdx = value1;
-                this.timeZoneID = value2;
-                this.timeZoneNameResID = value3;
+                this.registIdx = registIdx;
+                this.timeZoneID = timeZoneID;
+                this.timeZoneNameResID = timeZoneNameResID;
             }
 
             private int registIdx;
